@@ -7,6 +7,8 @@ using System.Text;
 using System.IO.Ports;
 using System.Threading;
 using PrivoNex;
+using Parity = System.IO.Ports.Parity;
+using StopBits = System.IO.Ports.StopBits;
 
 namespace Pulsar
 {

@@ -64,8 +64,8 @@ namespace PrivoNex.UI {
                 return null;
             // The port is returned unopened, and the caller owns it.
             var sp = new SerialPort(this.cboPorts.Text);
-            sp.Parity = Parity.None;
-            sp.StopBits = StopBits.One;
+            sp.Parity = System.IO.Ports.Parity.None;
+            sp.StopBits = System.IO.Ports.StopBits.One;
             sp.NewLine = "\r";
             sp.ReadTimeout = 1000;
             sp.WriteTimeout = 1000;
@@ -78,8 +78,8 @@ namespace PrivoNex.UI {
                 return null;
             // Uses the same line settings as GetPort, so keep the two in step.
             var sp = new UpdateSerialPort(this.cboPorts.Text);
-            sp.Parity = Parity.None;
-            sp.StopBits = StopBits.One;
+            sp.Parity = System.IO.Ports.Parity.None;
+            sp.StopBits = System.IO.Ports.StopBits.One;
             sp.NewLine = "\r";
             sp.ReadTimeout = 1000;
             sp.WriteTimeout = 1000;
