@@ -11,7 +11,7 @@ namespace Pulsar
     /// Drives one firmware update over an IUpdatePort; Error and Progress hold the result of the
     /// most recent StartUpdate call.
     /// </summary>
-    public class UpdateBlueNrg
+    public class UpdateBlueNrg : IUpdateHardware
     {
         private double _Progress;
         private UpdateError _Error;
@@ -332,8 +332,8 @@ namespace Pulsar
         {
             // The loader expects ';' in place of the Intel hex ':' record start.
             port.WriteLine(line.Replace(':', ';'));
-            // This record gets no reply from the device, so waiting for one would block.
-            if (line.Equals(";00000001FF"))
+            // The end record gets no reply from the device, so it is not waited on.
+            if (line.Equals(":00000001FF"))
             {
                 return true;
             }

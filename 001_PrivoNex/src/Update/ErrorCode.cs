@@ -141,7 +141,27 @@ namespace PrivoNex.Update
         /// rather than reprogramming.
         /// </summary>
         [UpdateError(79, "ST Read Protection Error", ErrorType.Flash, UpdateDeviceType.ST, Recovery.FixSetup)]
-        STFlashReadProtection
+        STFlashReadProtection,
+
+        // Link (text loader) programming, codes from 2000
+        [UpdateError(2000, "Link Forced Fail", ErrorType.PreUpdate, UpdateDeviceType.Link, Recovery.None)]
+        ForceFail,
+        [UpdateError(2001, "Link Invalid File", ErrorType.PreUpdate, UpdateDeviceType.Link, Recovery.FixSetup)]
+        InvalidFile,
+        [UpdateError(2002, "Link Unable To Load File", ErrorType.PreUpdate, UpdateDeviceType.Link, Recovery.FixSetup)]
+        UnableToLoadFile,
+        [UpdateError(2003, "Link Connection Timeout During Programming", ErrorType.Connection, UpdateDeviceType.Link, Recovery.Reprogram)]
+        ConnectionTimeoutWhilstEnteringProgrammingMode,
+        [UpdateError(2004, "Link Unable To Enter Prog Mode", ErrorType.EnterProgRecoverable, UpdateDeviceType.Link, Recovery.PowerCycle)]
+        UnableToEnterProgrammingMode,
+        [UpdateError(2005, "Link Exception", ErrorType.Exception, UpdateDeviceType.Link, Recovery.Unknown)]
+        Other,
+        [UpdateError(2006, "Link Error Entering Prog Mode", ErrorType.EnterProgRecoverable, UpdateDeviceType.Link, Recovery.PowerCycle)]
+        ErrorWhilstEnteringProgrammingMode,
+        [UpdateError(2007, "Link Timeout Entering Prog Mode", ErrorType.EnterProgRecoverable, UpdateDeviceType.Link, Recovery.PowerCycle)]
+        TimeoutWhilstEnteringProgrammingMode,
+        [UpdateError(2008, "Link Responce Not Valid", ErrorType.Flash, UpdateDeviceType.Link, Recovery.Reprogram)]
+        ResponceNotValid
     }
 
     /// <summary>

@@ -53,4 +53,21 @@ namespace PrivoNex.Update
         /// </summary>
         void Close();
     }
+
+    public static class UpdatePortExtensions
+    {
+        /// <summary>
+        /// Reads lines until one is not empty; a timeout throws as ReadLine does.
+        /// </summary>
+        public static string NotEmptyReadLine(this IUpdatePort port)
+        {
+            string line;
+            do
+            {
+                line = port.ReadLine();
+            }
+            while (string.IsNullOrWhiteSpace(line));
+            return line;
+        }
+    }
 }

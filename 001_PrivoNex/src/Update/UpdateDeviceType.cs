@@ -11,6 +11,7 @@ namespace PrivoNex.Update
         /// </summary>
         Unknown,
         ST,
-        PPL
+        PPL,
+        Link
     }
 }
