@@ -79,7 +79,7 @@ namespace PrivoNex.Server
             _TokenSource.Dispose();
         }
 
-        private static string GetBroadcastAddress(string ipAddress, string subnetMask)
+        internal static string GetBroadcastAddress(string ipAddress, string subnetMask)
         {
             IPAddress ip = IPAddress.Parse(ipAddress);
             IPAddress mask = IPAddress.Parse(subnetMask);
