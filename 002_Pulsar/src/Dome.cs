@@ -677,8 +677,12 @@ namespace Pulsar
 
         #region IDisposable Members
 
+        /// <summary>
+        /// Stops the poll; the connection stays with whoever opened it.
+        /// </summary>
         public void Dispose()
         {
+            _Timer?.Stop();
         }
         #endregion
 
