@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Threading;
-using System.Threading.Tasks;
 using PrivoNex;
 using Xunit;
 
@@ -25,12 +24,13 @@ namespace Pulse.Tests
 
                 using var controller = new SerialPort(device, 115200) { NewLine = "\r", ReadTimeout = 5000 };
                 controller.Open();
-                Task responder = Task.Run(() =>
+                var responder = new Thread(() =>
                 {
                     string line;
                     while ((line = controller.ReadLine()) != "QUIT")
                         controller.WriteLine(line == "VER" ? "1.52" : line == "BBOND" ? "1" : line == "HOME\t90" ? "A" : "E");
                 });
+                responder.Start();
 
                 var connection = new PrivonexConnection(host);
                 double version = 0;
@@ -45,7 +45,7 @@ namespace Pulse.Tests
                 Assert.Equal(1.52, version);
 
                 connection.SendLine("QUIT");
-                Assert.True(responder.Wait(5000));
+                Assert.True(responder.Join(5000));
                 connection.Close();
             }
             finally

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using PrivoNex.Server;
 using PrivoNex.Server.Client;
@@ -81,7 +82,7 @@ namespace Pulse.Tests
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var shutter = new Shutter();
-            Task server = Task.Run(() => Serve(listener, shutter));
+            new Thread(() => Serve(listener, shutter)) { IsBackground = true }.Start();
 
             var device = new RemoteShutter(new CommandClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port));
 
