@@ -109,6 +109,7 @@ namespace PrivoNex.App
                     _Mutex.Dispose();
                     _Mutex = null;
                     Shutdown();
+                    return;
                 }
             }
             catch (AbandonedMutexException)

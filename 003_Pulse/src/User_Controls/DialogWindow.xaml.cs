@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using PrivoNex.App;
-using Xceed.Wpf.Toolkit;
 
 namespace Pulse.User_Controls
 {
