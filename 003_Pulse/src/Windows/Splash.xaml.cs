@@ -61,6 +61,7 @@ namespace Pulse.Windows
 
             _Progress = 0;
             this.Timer.Start();
+            this.SearchingUI();
 
             bool ftdiDriver = PrivoNex.Util.Util.IsFTDIDriverInstalled();
             ESApplication.Log("FTDI Drivers: {0}", ftdiDriver);
@@ -74,7 +75,8 @@ namespace Pulse.Windows
             _LocalSearcher.Search();
 
             // Precedence: a required update wins over devices that cannot be updated; only with
-            // neither are the found domes handed over directly.
+            // neither are the found domes handed over directly, and with no dome at all the
+            // Retry, Close and Demo choices are shown.
             if (_LocalSearcher.UpdatesRequired)
             {
                 this.UpdateUI();
@@ -83,6 +85,10 @@ namespace Pulse.Windows
             else if (_LocalSearcher.GetUnableToUpdate().Count > 0)
             {
                 this.UnableToUpdateUI();
+            }
+            else if (_LocalSearcher.GetDomes().Count == 0)
+            {
+                this.NoDomesUI();
             }
             else
             {
