@@ -29,28 +29,28 @@ namespace Pulse.Converters
             if (value[0] is ShutterState)
             {
                 ShutterState shutterstate = (ShutterState)value[0];
-                // A missing or non-RelayState second value counts as Closed_Not_Connected, so the
+                // A missing or non-RelayState second value counts as Inactive, so the
                 // relay texts are not chosen.
-                RelayState relay = RelayState.Closed_Not_Connected;
+                RelayState relay = RelayState.Inactive;
                 if (value[1] is RelayState) relay = (RelayState)value[1];
                 switch (shutterstate)
                 {
-                    case ShutterState.Errored_or_Not_Found:
+                    case ShutterState.Unknown:
                         return App.Instance.Resources["ShutterUnknown"].ToString();
-                    case ShutterState.NotInstalled:
+                    case ShutterState.NotFitted:
                         return App.Instance.Resources["ShutterNone"].ToString();
                     case ShutterState.Open:
                         return App.Instance.Resources["ShutterOpen"].ToString();
                     case ShutterState.Closed:
                         // The relay variants apply only to Closed and Closing, and only when the
-                        // relay is OpenClosed.
-                        if (relay == RelayState.OpenClosed)
+                        // relay is ActiveCanOpen.
+                        if (relay == RelayState.ActiveCanOpen)
                             return App.Instance.Resources["ShutterClosedRelay"].ToString();
                         return App.Instance.Resources["ShutterClosed"].ToString();
                     case ShutterState.Opening:
                         return App.Instance.Resources["ShutterOpening"].ToString();
                     case ShutterState.Closing:
-                        if (relay == RelayState.OpenClosed)
+                        if (relay == RelayState.ActiveCanOpen)
                             return App.Instance.Resources["ShutterClosingRelay"].ToString();
                         return App.Instance.Resources["ShutterClosing"].ToString();
                 }

@@ -25,6 +25,7 @@ namespace Pulse.User_Controls {
             // This subscribes to a static event and is never unsubscribed, so the event keeps
             // every DomeUI alive for as long as DeveloperMode is.
             DeveloperMode.DeveloperModeChanged += new EventHandler<EventArgs>(DeveloperModeChanged);
+            DeveloperModeChanged(this, EventArgs.Empty);
         }
         
         private void DeveloperModeChanged(object sender, EventArgs e) {
