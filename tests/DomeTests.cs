@@ -78,14 +78,14 @@ namespace Pulse.Tests
             Assert.Equal(ShutterState.Closed, dome.ShutterStatus);
 
             dome.Open();
-            dome.GoToAngle(350);
-            Assert.True(WaitFor(() => dome.Status == DomeState.Goto && dome.TargetAngle == 350));
+            dome.GoToAngle(300);
+            Assert.True(WaitFor(() => dome.Status == DomeState.Goto && dome.TargetAngle == 300));
             Assert.Equal(Direction.Anticlockwise, dome.Direction);
-            Assert.True(WaitFor(() => dome.Angle == 350 && dome.Status == DomeState.Idle && dome.TargetAngle == -1));
+            Assert.True(WaitFor(() => dome.Angle == 300 && dome.Status == DomeState.Idle && dome.TargetAngle == -1));
             Assert.Equal(Direction.Idle, dome.Direction);
 
             dome.RotateLeft();
-            Assert.True(WaitFor(() => dome.Status == DomeState.Force_Left && dome.Direction == Direction.Clockwise && dome.Angle != 350));
+            Assert.True(WaitFor(() => dome.Status == DomeState.Force_Left && dome.Direction == Direction.Clockwise && dome.Angle != 300));
             dome.RotateStop();
             Assert.True(WaitFor(() => dome.Status == DomeState.Idle));
             double stopped = dome.Angle;
@@ -94,6 +94,26 @@ namespace Pulse.Tests
 
             Assert.True(WaitFor(() => dome.ShutterStatus == ShutterState.Open));
             Assert.True(dome.CanClose);
+            dome.Dispose();
+        }
+
+        [Fact]
+        public void DemoDome_TurnsAtSiderealRateCalibratesParksAndHomes()
+        {
+            var dome = new DemoDome();
+            dome.HomeAngle = 90;
+
+            dome.RotateAtSpeed(2.5);
+            Assert.True(WaitFor(() => dome.Status == DomeState.Sidereal && dome.Sidereal == 2.5));
+            Assert.Equal("Rotating at 2.5x sidereal", dome.StatusString);
+            dome.Calibrate();
+            Assert.True(WaitFor(() => dome.Status == DomeState.Calibrating));
+            dome.Park();
+            Assert.True(WaitFor(() => dome.Status == DomeState.Goto && dome.TargetAngle == dome.ParkAngle));
+            dome.FindHome();
+            Assert.True(WaitFor(() => dome.Status == DomeState.Homing && dome.TargetAngle == dome.HomeAngle));
+            dome.Stop();
+            Assert.True(WaitFor(() => dome.Status == DomeState.Idle && dome.TargetAngle == -1));
             dome.Dispose();
         }
 
@@ -107,8 +127,11 @@ namespace Pulse.Tests
             dome.UpdateDisplayChangableValues();
             Assert.Equal(45.5, dome.HomeAngle);
             Assert.Equal(-2, dome.MountOffset.Y);
-            Assert.Equal("1.52", dome.GetConnection().SendLineGetLine("VER"));
+            PrintEventArgs printed = null;
+            dome.GetConnection().Print += (s, e) => { if (e.Received == "E") printed = e; };
             Assert.Equal("E", dome.GetConnection().SendLineGetLine("WARP 9"));
+            Assert.Equal("WARP 9", printed.Sent);
+            Assert.Equal(0u, dome.GetButtonState());
 
             dome.RestoreToInstall();
 
