@@ -63,10 +63,9 @@ namespace Pulse.Windows
 
         private void Window_PreviewKeyUp(object sender, KeyEventArgs e)
         {
-            // This bubbles after the text box handler, so Enter in the box can raise Click twice;
-            // the second time the window is already closing.
             if (e.Key == Key.Return)
             {
+                e.Handled = true;
                 btnOK.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             }
         }
