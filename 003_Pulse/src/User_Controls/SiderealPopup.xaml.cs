@@ -6,7 +6,8 @@ using Pulse.Util;
 namespace Pulse.User_Controls
 {
     /// <summary>
-    /// Shows the dome's sidereal rate; a changed rate is sent when the popup closes.
+    /// Shows the dome's sidereal rate; when the popup closes the rate is sent unless the dome
+    /// already rotates at it.
     /// </summary>
     public partial class SiderealPopup : UserControl
     {
@@ -25,12 +26,13 @@ namespace Pulse.User_Controls
         }
 
         /// <summary>
-        /// An unreadable or unchanged rate sends nothing.
+        /// An unreadable rate, or the one the dome already rotates at, sends nothing.
         /// </summary>
         public void UpdateSpeed()
         {
             double speed;
-            if (double.TryParse(txtSpeed.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out speed) && speed != Dome.Sidereal)
+            if (double.TryParse(txtSpeed.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out speed)
+                && (speed != Dome.Sidereal || (Dome.Status != Pulsar.DomeState.Sidereal && Dome.Status != Pulsar.DomeState.SiderealFP)))
                 Dome.RotateAtSpeed(speed);
         }
 
