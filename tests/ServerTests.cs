@@ -107,11 +107,11 @@ namespace Pulse.Tests
         [Fact]
         public void BasicDiscovery_AnnouncesUntilStopped()
         {
-            using var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
+            using var receiver = new UdpClient(new IPEndPoint(IPAddress.Any, 0));
             receiver.Client.ReceiveTimeout = 5000;
             int port = ((IPEndPoint)receiver.Client.LocalEndPoint).Port;
             var discovery = new BasicDiscovery(port, 50);
-            var options = new ServerOptions { Name = "Pulse", Port = 5025, Address = "127.0.0.1", SubnetMask = "255.255.255.255" };
+            var options = new ServerOptions { Name = "Pulse", Port = 5025, Address = "127.0.0.1", SubnetMask = "255.0.0.0" };
 
             discovery.Start(options);
             IPEndPoint from = null;

@@ -47,7 +47,7 @@ namespace PrivoNex.Server
             byte[] message = options.DiscoveryBytes();
             _TokenSource = new CancellationTokenSource();
             CancellationToken token = _TokenSource.Token;
-            var client = new UdpClient();
+            var client = new UdpClient() { EnableBroadcast = true };
             _Task = Task.Factory.StartNew(() =>
             {
                 IPEndPoint ep = new IPEndPoint(options.GetBroadcastAddress(), _Port);
