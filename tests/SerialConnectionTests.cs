@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
@@ -33,6 +34,8 @@ namespace Pulse.Tests
                 responder.Start();
 
                 var connection = new PrivonexConnection(host);
+                var printed = new List<string>();
+                connection.Print += (s, e) => printed.Add(e.ToString());
                 double version = 0;
                 bool bond = false;
                 Assert.True(connection.SendLineGet("VER", ref version));
@@ -47,6 +50,7 @@ namespace Pulse.Tests
                 connection.SendLine("QUIT");
                 Assert.True(responder.Join(5000));
                 connection.Close();
+                Assert.Contains("VER\t1.52", printed);
             }
             finally
             {

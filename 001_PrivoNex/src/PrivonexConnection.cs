@@ -159,17 +159,23 @@ namespace PrivoNex
         {
             lock (_Lock)
             {
+                string reply = null;
                 try
                 {
                     // SerialPort.WriteLine appends NewLine ("\r") and ReadLine strips it from the
                     // reply.
                     _Port.WriteLine(line);
-                    return _Port.ReadLine();
+                    reply = _Port.ReadLine();
+                    return reply;
                 }
                 catch
                 {
                     TimeOutIncrement(line);
                     return null;
+                }
+                finally
+                {
+                    _Port_Print(this, new PrintEventArgs(line, reply));
                 }
 
             }
@@ -187,29 +193,35 @@ namespace PrivoNex
         {
             lock (_Lock)
             {
+                string reply = null;
                 try
                 {
                     _Port.WriteLine(line);
+                    reply = _Port.ReadLine();
                     var type = typeof(T);
                     if (type.Equals((typeof(Boolean))))
                     {
                         // Bool replies must be numeric: "0" is false, any other number true, text
                         // fails and returns false.
-                        result = (T)Convert.ChangeType(Convert.ToUInt16(_Port.ReadLine())!=0, typeof(T));
+                        result = (T)Convert.ChangeType(Convert.ToUInt16(reply)!=0, typeof(T));
                     }
                     else
                     if (type.Equals((typeof(String))))
                     {
-                        result = (T)Convert.ChangeType(_Port.ReadLine(), typeof(T));
+                        result = (T)Convert.ChangeType(reply, typeof(T));
                     }
                     else
-                        result = (T)Convert.ChangeType(_Port.ReadLine(), typeof(T), new System.Globalization.CultureInfo("en-US"));
+                        result = (T)Convert.ChangeType(reply, typeof(T), new System.Globalization.CultureInfo("en-US"));
                     return true;
                 }
                 catch
                 {
                     TimeOutIncrement(line);
                     return false;
+                }
+                finally
+                {
+                    _Port_Print(this, new PrintEventArgs(line, reply));
                 }
 
             }
