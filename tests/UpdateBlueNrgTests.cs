@@ -56,6 +56,7 @@ namespace Pulse.Tests
             Assert.Equal("FAKE1", failed.Port);
             Assert.Equal(ErrorCode.ResponceNotValid, failed.Error.Error);
             Assert.Contains("E,4", failed.Error.Extra);
+            Assert.All(port.Sent.Skip(1), line => Assert.StartsWith(";", line));
         }
 
         [Fact]

@@ -346,7 +346,7 @@ namespace Pulsar
             // On a non-"0" reply the line is sent again after a one-second pause, and only this
             // second reply is judged.
             Thread.Sleep(1000);
-            port.WriteLine(line);
+            port.WriteLine(line.Replace(':', ';'));
 
             string line2 = port.NotEmptyReadLine();
             UpdateError error = GetError(line, line2);
