@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Resources;
 using System.Threading;
@@ -121,8 +123,21 @@ namespace Pulse.Tests
         public void DemoDome_KeepsAndRestoresSettings()
         {
             var dome = new DemoDome();
-            dome.HomeAngle = 45.5;
-            dome.MountOffset = new XY { X = 1.5, Y = -2 };
+            var sent = new ConcurrentQueue<string>();
+            dome.GetConnection().Print += (s, e) => sent.Enqueue(e.Sent);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                dome.HomeAngle = 45.5;
+                dome.MountOffset = new XY { X = 1.5, Y = -2 };
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Contains("HOME\t45.5", sent);
+            Assert.Contains("MOFFSET 1.5  -2", sent);
             dome.RelayAutoOpen = true;
             dome.UpdateDisplayChangableValues();
             Assert.Equal(45.5, dome.HomeAngle);

@@ -537,7 +537,7 @@ namespace Pulsar
         /// </summary>
         private bool Set<T>(ref T field, string command, T value, string notify = null)
         {
-            string val = value.ToString();
+            string val = Convert.ToString(value, new CultureInfo("en-US"));
             // Booleans go to the device as "1" or "0", not as "True" or "False".
             if (typeof(T).Equals(typeof(bool)))
             {
@@ -712,12 +712,12 @@ namespace Pulsar
 
         public void GoToAngle(double angle)
         {
-            _Connection.SendLineGetAck(string.Format("GO {0}", angle));
+            _Connection.SendLineGetAck(string.Format(new CultureInfo("en-US"), "GO {0}", angle));
         }
 
         public void RotateAtSpeed(double siderial)
         {
-            _Connection.SendLineGetAck(string.Format("ROT {0}", siderial));
+            _Connection.SendLineGetAck(string.Format(new CultureInfo("en-US"), "ROT {0}", siderial));
         }
 
         public void RotateLeft()
@@ -968,7 +968,7 @@ namespace Pulsar
         {
             // The X and Y values are separated by two spaces and follow a space, not a tab as in
             // Set, e.g. "MOFFSET 1.5  -2".
-            if (_Connection.SendLineGetAck(string.Format("MOFFSET {0}  {1}", offset.X, offset.Y)))
+            if (_Connection.SendLineGetAck(string.Format(new CultureInfo("en-US"), "MOFFSET {0}  {1}", offset.X, offset.Y)))
             {
                 _MountOffset = offset;
                 NotifyPropertyChanged("MountOffset");
@@ -1058,7 +1058,7 @@ namespace Pulsar
         private void SetInstallMountOffset(XY offset)
         {
             // The same layout as MOFFSET with the "I" selector, e.g. "MOFFSET I 1.5  -2".
-            if (_Connection.SendLineGetAck(string.Format("MOFFSET I {0}  {1}", offset.X, offset.Y)))
+            if (_Connection.SendLineGetAck(string.Format(new CultureInfo("en-US"), "MOFFSET I {0}  {1}", offset.X, offset.Y)))
             {
                 _InstallMountOffset = offset;
                 NotifyPropertyChanged("InstallMountOffset");
