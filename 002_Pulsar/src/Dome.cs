@@ -129,13 +129,7 @@ namespace Pulsar
 
         void _Connection_TimeoutStatusChanged(object sender, TimeoutEventArgs e)
         {
-            if (e.Reconnecting)
-            {
-                if (Timeout != null)
-                    Timeout(this, new EventArgs());
-            }
-            else if (Reconnected != null)
-                Reconnected(this, new EventArgs());
+            (e.Reconnecting ? Timeout : Reconnected)?.Invoke(this, new EventArgs());
         }
 
         #endregion
