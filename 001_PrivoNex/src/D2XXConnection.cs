@@ -247,13 +247,23 @@ namespace PrivoNex
             // Each attempt uses a new number so a late reply to an earlier SYNC cannot be mistaken
             // for this one, e.g. sending "> SYNC3" accepts only "SYNC3".
             _SyncNumber++;
-            // Stale bytes are purged first so the reply read next belongs to this sync request.
-            _Port.DiscardBuffers();
-            // This call does not take _Lock, so a sync can interleave with commands issued on
-            // other threads; an exception here propagates out of the timer tick.
-            string resp = _Port.WriteReadLine(string.Format("> SYNC{0}", _SyncNumber)); //send > SYNC1, should receive SYNC1 back
+            // Taken under _Lock so a sync cannot interleave with commands issued on other threads;
+            // a sync that times out counts as a failed attempt.
+            lock (_Lock)
+            {
+                try
+                {
+                    // Stale bytes are purged first so the reply read next belongs to this sync request.
+                    _Port.DiscardBuffers();
+                    string resp = _Port.WriteReadLine(string.Format("> SYNC{0}", _SyncNumber)); //send > SYNC1, should receive SYNC1 back
 
-            return resp.Equals(string.Format("SYNC{0}", _SyncNumber));
+                    return resp.Equals(string.Format("SYNC{0}", _SyncNumber));
+                }
+                catch (TimeoutException)
+                {
+                    return false;
+                }
+            }
         }
 
 
@@ -328,8 +338,6 @@ namespace PrivoNex
                     return;
 
                 }
-                // Not reached when TrySync throws, so a sync that times out ends the retry loop
-                // and leaves _Reconnecting true.
                 _TimeoutTimer.Start();
             }
         }
