@@ -272,8 +272,8 @@ namespace PrivoNex
         /****************************/
         public event EventHandler<TimeoutEventArgs> TimeoutStatusChanged;       // Reports the status when timeouts happen/or fixes
         /// <summary>
-        /// Counts failures since the last clear; TimeoutClear is the only reset, so the count does
-        /// not fall back to zero after a successful command.
+        /// Counts failures since the last clear; TimeoutClear is the only reset and runs once a
+        /// reconnection succeeds, so the count does not fall back to zero after a successful command.
         /// </summary>
         private uint _TimedOut = 0;                                             // Amount of times timed out so far
         private System.Timers.Timer _TimeoutTimer = new System.Timers.Timer();  // Timer for reconnection attempts
@@ -333,6 +333,7 @@ namespace PrivoNex
                 _TimeoutTimer.Stop();
                 if (TrySync())
                 {
+                    TimeoutClear();
                     _Reconnecting = false;
                     TimeoutStatusChanged?.Invoke(this, new TimeoutEventArgs(false));
                     return;
