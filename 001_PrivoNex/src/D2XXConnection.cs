@@ -36,12 +36,10 @@ namespace PrivoNex
         {
           
             _Port = port;
+            if (!_Port.IsOpen) throw new ArgumentException("Port is not open");
             _Port.Print += _Port_Print;
             _Lock = new object();
             _Reconnecting = false;
-            // The Print subscription above is already in place when this throws, so a rejected
-            // port keeps a handler pointing at the discarded connection.
-            if (!_Port.IsOpen) throw new ArgumentException("Port is not open");
             // Latency is forced to the minimum the port accepts; the getter queries the device
             // each time, so this read also refreshes the cached value.
             if (_Port.Latency != 2) _Port.Latency = 2;
