@@ -217,6 +217,8 @@ namespace PrivoNex
         /// </summary>
         public void Close()
         {
+            _TimeoutTimer.Stop();
+            _Port.Print -= _Port_Print;
             _Port.Close();
         }
 
