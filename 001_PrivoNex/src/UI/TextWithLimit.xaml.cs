@@ -71,11 +71,11 @@ namespace PrivoNex.UI
             if (scrol != null)
                 AutoScroll = (bool)scrol;
 
-            lock (_printLock)
+            // The lock is taken on the UI thread, as in the Clear handler, so a worker thread waits
+            // for the UI thread without holding it.
+            this.Dispatcher.Invoke(() =>
             {
-                // Invoke runs synchronously, so a call from a worker thread waits for the UI
-                // thread while holding the lock.
-                this.Dispatcher.Invoke(() =>
+                lock (_printLock)
                 {
                     _currentBlock++;
                     // With BlockSize 250, line 251 starts a new paragraph and becomes its line 1.
@@ -102,8 +102,8 @@ namespace PrivoNex.UI
 
                     if (AutoScroll)
                         rtb.ScrollToEnd();
-                });
-            }
+                }
+            });
         }
 
         private void ContextMenu_Opened(object sender, RoutedEventArgs e)
