@@ -64,6 +64,10 @@ namespace Pulse.Tests
             Assert.Equal(0x00010000u, file.Lines[0].Address);
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, file.Lines[0].Code);
             Assert.Equal(0x00010010u, file.Lines[1].Address);
+
+            var segmented = new HexLine2(Data(0x0010, 5));
+            Assert.True(segmented.Combine(new HexLine2(":020000021000EC")));
+            Assert.Equal(0x00010010u, segmented.Address);
         }
 
         [Fact]

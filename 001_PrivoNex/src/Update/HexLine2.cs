@@ -182,13 +182,12 @@ namespace PrivoNex.Update
                     // Should also have everything else bar 0101 as its 32bit so doesnt overlap with 1616
                     return true;
                 case RecordType.ExtSegAddr:
-                    // The segment value is shifted left by one here, so 0x1000 adds 0x2000 to the
-                    // address.
+                    // The segment value is multiplied by 16, so 0x1000 adds 0x10000 to the address.
                     UInt32 addr = 0;
                     byte[] data = other.Code;
                     addr = (UInt32)data[0] << 8;
                     addr |= ((UInt32)data[1]);
-                    addr <<= 1;
+                    addr <<= 4;
                     _Address += addr;
                     return true;
                     // Record itself is handled when the validity is checked, so no need to change the data
