@@ -276,9 +276,9 @@ namespace PrivoNex.Update
         /// <returns>Integer value of hex character</returns>
         private static int GetHexVal(char hex)
         {
-            int val = (int)hex;
-            // Digits map from 48 and upper-case letters from 55; lower-case letters and other
-            // characters give wrong values without an error.
+            int val = (int)char.ToUpperInvariant(hex);
+            // Digits map from 48 and letters, upper-cased first, from 55; other characters give
+            // wrong values without an error.
             return val - (val < 58 ? 48 : 55);
         }
     }
