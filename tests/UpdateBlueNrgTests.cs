@@ -60,6 +60,12 @@ namespace Pulse.Tests
         }
 
         [Fact]
+        public void StandardProfile_AcceptsAnyConfirmReply()
+        {
+            Assert.True(ProgramSettings.Standard().ConfirmResponceValid("VER\t1.52"));
+        }
+
+        [Fact]
         public void Update_ForceFailAndUnloadedFileFailBeforeSending()
         {
             var port = new FakeUpdatePort();

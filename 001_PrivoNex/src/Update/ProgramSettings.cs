@@ -29,7 +29,7 @@ namespace PrivoNex.Update
 
             // With both responses unset, ConfirmResponceValid accepts any reply.
             StringResponce = null;
-            NumericResponce = 0;
+            NumericResponce = null;
 
             InvalidCommand = "W8KE"; // Command defined in SCIPI documentation as returning error
 
