@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using PrivoNex;
 using Pulsar;
@@ -50,8 +51,19 @@ namespace Pulse.Tests
         [Fact]
         public void BoardInfo_CommandEndsWithItsCheck()
         {
-            string[] parts = PrivoNex.Util.BoardInfo.GenerateCommand("B2", "S100").Split(' ');
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            string[] parts;
+            try
+            {
+                parts = PrivoNex.Util.BoardInfo.GenerateCommand("B2", "S100").Split(' ');
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             Assert.Equal(new[] { "BRDINF", "B2", "S100" }, parts.Take(3));
+            Assert.Matches(@"^\d{1,2}/\d{1,2}/\d{4}$", parts[3]);
             Assert.Equal(((byte)('B' + 'S' + parts[3][0])).ToString(), parts[4]);
         }
     }

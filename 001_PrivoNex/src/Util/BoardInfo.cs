@@ -4,9 +4,9 @@ namespace PrivoNex.Util
     {
         public static string GenerateCommand(string hwrev, string serial)
         {
-            // Format d/M/yyyy has no leading zeros, so the date's first character is the day's
-            // first digit.
-            var date = System.DateTime.Now.ToString("d/M/yyyy");
+            // Format d/M/yyyy, with slashes whatever the machine's culture, has no leading zeros, so
+            // the date's first character is the day's first digit.
+            var date = System.DateTime.Now.ToString("d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             // Checksum is the low byte of the sum of the first characters of hwrev, serial and
             // date; empty strings throw.
             byte check = (byte)((byte)hwrev[0] + (byte)serial[0] + (byte)date[0]);
@@ -14,7 +14,7 @@ namespace PrivoNex.Util
         }
         public static string GenerateHeaterCommandExistingType(string hwrev, string serial)
         {
-            var date = System.DateTime.Now.ToString("d/M/yyyy");
+            var date = System.DateTime.Now.ToString("d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             byte check = (byte)((byte)hwrev[0] + (byte)serial[0] + (byte)date[0]);
             // Same as GenerateCommand with an extra R field before the checksum.
             return $"BRDINF {hwrev} {serial} {date} R {check}";
