@@ -12,9 +12,9 @@ namespace PrivoNex
     public class LogEventArgs : EventArgs
     {
         /// <summary>
-        /// Private, so the text stored here cannot be read from outside this class.
+        /// The text logged
         /// </summary>
-        private string Log { get; set; }
+        public string Log { get; set; }
 
         public LogEventArgs(string log)
         {
