@@ -196,7 +196,8 @@ namespace PrivoNex.App
                 }
             }
 
-            foreach (int x in indexesToRemove)
+            // Removed from the highest index down, so each index still points at its dictionary.
+            foreach (int x in Enumerable.Reverse(indexesToRemove))
             {
                 Resources.MergedDictionaries.RemoveAt(x);
             }
@@ -243,7 +244,7 @@ namespace PrivoNex.App
                 }
             }
 
-            foreach (int x in indexesToRemove)
+            foreach (int x in Enumerable.Reverse(indexesToRemove))
             {
                 Resources.MergedDictionaries.RemoveAt(x);
             }
