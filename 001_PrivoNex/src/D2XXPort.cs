@@ -732,11 +732,19 @@ namespace PrivoNex
                     continue;
                 }
                 // A null check accepts every device; each accepted one is opened, and an open
-                // failure throws and discards ports already opened.
+                // failure closes the ports already opened and throws.
                 if (descriptionCheck != null && !descriptionCheck(ft_list[i].Description)) continue;
 
                 var port = new D2XXPort();
-                port.OpenByIndex((uint)i);
+                try
+                {
+                    port.OpenByIndex((uint)i);
+                }
+                catch
+                {
+                    ports.ForEach(p => p.Close());
+                    throw;
+                }
                 ports.Add(port);
             }
             return ports;
