@@ -463,8 +463,8 @@ namespace PrivoNex
             var status = _Device.ReadXSeriesEEPROM(ee_data);
             if (status != FTD2XX_NET.FTDI.FT_STATUS.FT_OK) throw new System.IO.IOException("Cannot read EEPROM FTDI error: " + (byte)status);
             ee_data.Description = description;
-            // The write status is not checked, so a failed EEPROM write is not reported.
             status = _Device.WriteXSeriesEEPROM(ee_data);
+            if (status != FTD2XX_NET.FTDI.FT_STATUS.FT_OK) throw new System.IO.IOException("Cannot write EEPROM FTDI error: " + (byte)status);
         }
     
         /// <summary>
