@@ -27,24 +27,24 @@ namespace PrivoNex
             List<string> ports = new();
 
             var localMachine = Registry.LocalMachine;
-            var enumKey = localMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum");
+            using var enumKey = localMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum");
 
             foreach (var enumKeyName in enumKey.GetSubKeyNames())
             {
-                var deviceKey = enumKey.OpenSubKey(enumKeyName);
+                using var deviceKey = enumKey.OpenSubKey(enumKeyName);
                 foreach (string deviceKeyName in deviceKey.GetSubKeyNames())
                 {
                     // Matching device keys sit two levels below Enum, e.g. USB\VID_xxxx&PID_yyyy,
                     // with one subkey per device instance.
                     if (usbDevice.Match(deviceKeyName).Success)
                     {
-                        RegistryKey deviceId = deviceKey.OpenSubKey(deviceKeyName);
+                        using RegistryKey deviceId = deviceKey.OpenSubKey(deviceKeyName);
                         foreach (var idName in deviceId.GetSubKeyNames())
                         {
-                            var id = deviceId.OpenSubKey(idName);
+                            using var id = deviceId.OpenSubKey(idName);
                             // Not every instance has Device Parameters, so it is skipped when
                             // absent.
-                            var parameters = id.OpenSubKey("Device Parameters");
+                            using var parameters = id.OpenSubKey("Device Parameters");
                             if (parameters is not null)
                             {
                                 var port = (string)parameters.GetValue("PortName");
