@@ -87,10 +87,13 @@ namespace PrivoNex.App
 
         /// <summary>
         /// Closes the listener first so the log is no longer written to, then copies it to the
-        /// exceptions folder under a name built from the exception type and the log hash.
+        /// exceptions folder under a name built from the exception type and the log hash. With no
+        /// log started there is nothing to copy.
         /// </summary>
         public static void MakeCurrentException(String exceptionDirectory, Exception e)
         {
+            if (_LogListener == null)
+                return;
             _LogListener.Close();
 
             string exceptionName = "EXP-" + e.GetType().Name + "-" + LogHash(_CurrentPath) + ".txt";
