@@ -31,8 +31,8 @@ namespace Pulsar
         public event EventHandler<PrivoNex.Update.ProgressChangedEventArgs> ProgressChanged;
 
         /// <summary>
-        /// Returns false if Connect or GlobalErase is not acknowledged. A reply that does not
-        /// arrive in time throws from ReadBytes instead of returning false.
+        /// Returns false if Connect, GlobalErase or a block write is not acknowledged. A reply that
+        /// does not arrive in time throws from ReadBytes instead of returning false.
         /// </summary>
         public bool Program(HexFile2 file)
         {
@@ -72,7 +72,9 @@ namespace Pulsar
 
                     foreach (var line in file.Lines)
                     {
-                        Write(line.Address, line.Code);
+                        // A block the bootloader does not acknowledge fails the whole flash.
+                        if (!Write(line.Address, line.Code))
+                            return false;
 
                         count++;
 
