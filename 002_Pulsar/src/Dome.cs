@@ -582,8 +582,9 @@ namespace Pulsar
         public void UpdateAllValues()
         {
             // This must come before UpdateVersion. See the note on the version test in
-            // UpdateVolitileInfo.
-            UpdateVolitileInfo();
+            // UpdateVolitileInfo. The lock keeps it apart from the timer's poll.
+            lock (_Lock)
+                UpdateVolitileInfo();
             UpdateVersion();
             UpdateSerial();
             UpdateUID();
