@@ -180,6 +180,14 @@ namespace Pulse.Tests
                 Assert.Equal(2, dome.BatteryData.Count);
                 Assert.Single(File.ReadAllLines(log));
 
+                bool dropped = false;
+                dome.PropertyChanged += (s, e) => dropped |= e.PropertyName == "Connected" && !dome.Connected;
+                dome.BatteryLogPath = Path.Combine(log + ".missing", "battery.csv");
+                reading = "10.0 0 1 -1 0 1 800 12200 0 5 20000 7 0 0";
+                connection.WaitForPolls(3);
+                Assert.Equal(3, dome.BatteryData.Count);
+                Assert.False(dropped);
+
                 reading = "20.0 0 1";
                 connection.WaitForPolls(2);
                 Assert.True(dome.Connected);

@@ -565,12 +565,20 @@ namespace Pulsar
                 // reading appends one line: time, status, charge, voltage, current, temperature.
                 if (BatteryLogPath != null)
                 {
-                    // The file is opened and closed for every record, and is created if absent.
-                    using (StreamWriter sw = File.AppendText(BatteryLogPath))
+                    // The file is opened and closed for every record, and is created if absent. A
+                    // file that cannot be written loses the line, not the rest of the poll.
+                    try
                     {
-                        sw.WriteLine(string.Format("{0},{1},{2},{3},{4},{5}",
-                            NewBatteryData.Time, NewBatteryData.Status, NewBatteryData.AccCharge,
-                            NewBatteryData.Voltage, NewBatteryData.Current, NewBatteryData.Temperature));
+                        using (StreamWriter sw = File.AppendText(BatteryLogPath))
+                        {
+                            sw.WriteLine(string.Format("{0},{1},{2},{3},{4},{5}",
+                                NewBatteryData.Time, NewBatteryData.Status, NewBatteryData.AccCharge,
+                                NewBatteryData.Voltage, NewBatteryData.Current, NewBatteryData.Temperature));
+                        }
+                    }
+                    catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                    {
+                        LogManager.WriteLine(ex.ToString());
                     }
                 }
             }
