@@ -204,10 +204,11 @@ namespace Pulse.Tests
         }
 
         [Fact]
-        public void DomeManager_GetOutOfRangeGivesNull()
+        public void DomeManager_GetOutOfRangeGivesNullAndNoDomeIsOutdated()
         {
             Assert.Null(DomeManager.Get(-1));
             Assert.Null(DomeManager.Get(DomeManager.Count));
+            Assert.True(DomeManager.CheckDomeVersions(1.0f));
         }
 
         [Fact]

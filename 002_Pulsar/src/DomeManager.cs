@@ -65,8 +65,9 @@ namespace Pulsar
         /// <returns>True if dome not outdated</returns>
         public static bool CheckDomeVersions(float version)
         {
-            // Throws if no dome has ever been searched for or added, because the list is still
-            // null; an empty list returns true.
+            // With no dome searched for or added yet, as with an empty list, none is outdated.
+            if (_Domes == null)
+                return true;
             foreach (IDome dome in _Domes)
             {
                 if (version > dome.Version)
