@@ -18,6 +18,7 @@ namespace Pulse.Tests
             Assert.Equal(330, Functions.Mod(-30, 360));
             Assert.Equal(10.5, Functions.DMStoDD(10, 30, 0));
             Assert.Equal(new double[] { -10, 30, 0 }, Functions.DDtoDMS(-10.5));
+            Assert.Equal(-10.5, Functions.DMStoDD(-10, 30, 0));
         }
 
         [Fact]

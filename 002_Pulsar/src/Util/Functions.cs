@@ -36,9 +36,13 @@ namespace Pulsar.Util
             return r < 0 ? r + m : r;
         }        
 
+        /// <summary>
+        /// The sign of degrees, -0 included, is the sign of the angle, e.g. {-10, 30, 0} gives -10.5.
+        /// </summary>
         public static double DMStoDD(double degrees,double minutes, double seconds)
         {
-            return degrees + minutes / 60 + seconds / 3600;
+            double sign = 1 / degrees < 0 ? -1 : 1;
+            return degrees + sign * (minutes / 60 + seconds / 3600);
         }
 
         /// <summary>
