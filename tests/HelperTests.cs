@@ -19,6 +19,8 @@ namespace Pulse.Tests
             Assert.Equal(10.5, Functions.DMStoDD(10, 30, 0));
             Assert.Equal(new double[] { -10, 30, 0 }, Functions.DDtoDMS(-10.5));
             Assert.Equal(-10.5, Functions.DMStoDD(-10, 30, 0));
+            double[] dms = Functions.DDtoDMS(-0.5);
+            Assert.Equal(-0.5, Functions.DMStoDD(dms[0], dms[1], dms[2]));
         }
 
         [Fact]

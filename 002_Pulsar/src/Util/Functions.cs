@@ -46,8 +46,8 @@ namespace Pulsar.Util
         }
 
         /// <summary>
-        /// Only degrees keep the sign; minutes and seconds come from |dd|, e.g. -10.5 gives {-10,
-        /// 30, 0}.
+        /// Only degrees keep the sign, as -0 above -1; minutes and seconds come from |dd|, e.g.
+        /// -10.5 gives {-10, 30, 0}.
         /// </summary>
         public static double[] DDtoDMS(double dd)
         {
@@ -55,7 +55,7 @@ namespace Pulsar.Util
             double minute = 0;
             double second = 0;
 
-            degree = (int)dd;
+            degree = Math.Truncate(dd);
             minute = (int)Functions.Mod((Math.Abs(dd) * 60),60);
             second = (Functions.Mod((Math.Abs(dd) * 3600), 60));
             return new double[] {degree, minute, second };
