@@ -399,8 +399,12 @@ namespace Pulsar
             {
                 if (disposing)
                 {
-                    // Only the native handle is closed here.
-                    CP210x_Close(this._Handle);
+                    // A handle taken from a port belongs to that port, so the port is disposed; a
+                    // handle from CP210x_Open is closed here.
+                    if (_PortName != null)
+                        Close();
+                    else
+                        CP210x_Close(this._Handle);
                 }
                 disposedValue = true;
             }
