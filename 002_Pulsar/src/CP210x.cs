@@ -130,7 +130,8 @@ namespace Pulsar
         }
 
         /// <summary>
-        /// Disposes the port. Open then builds a new one and fetches the handle again.
+        /// Disposes the port and lets go of its handle. Open then builds a new one and fetches the
+        /// handle again.
         /// </summary>
         public void Close()
         {
@@ -138,6 +139,7 @@ namespace Pulsar
             {
                 _Port.Dispose();
                 _Port = null;
+                _Handle = IntPtr.Zero;
             }
         }
 
