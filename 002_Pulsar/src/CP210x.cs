@@ -283,7 +283,8 @@ namespace Pulsar
 
             lock (_Lock)
             {
-                _Port.Read(data, 0, data.Length);
+                if (_Port.Read(data, 0, data.Length) != data.Length)
+                    throw new TimeoutException();
             }
         }
         public int ReadByte()
