@@ -360,7 +360,8 @@ namespace Pulsar
 
         /// <summary>
         /// For every device the DLL enumerates, opens it by index, runs the same latch sequence as
-        /// BlueNrgBootloader.Program, and closes it. Any failing DLL call throws and ends the loop.
+        /// BlueNrgBootloader.Program, and closes it. Any failing DLL call closes that device, throws
+        /// and ends the loop.
         /// </summary>
         public static void ToggleAll()
         {
@@ -372,17 +373,22 @@ namespace Pulsar
                 HandleReturn(CP210x_Open(i, ref h));
                 CP210x dev = new CP210x(h);
 
-                dev.WriteLatch(0x0003, 0x0002);
-                System.Threading.Thread.Sleep(100);
-                dev.WriteLatch(0x0003, 0x0003);
-                System.Threading.Thread.Sleep(100);
-                dev.WriteLatch(0x0003, 0x0001);
-                System.Threading.Thread.Sleep(100);
-                dev.WriteLatch(0x0003, 0x0003);
-                System.Threading.Thread.Sleep(100);
-                dev.WriteLatch(0x0003, 0x0002);
-
-                CP210x_Close(h);
+                try
+                {
+                    dev.WriteLatch(0x0003, 0x0002);
+                    System.Threading.Thread.Sleep(100);
+                    dev.WriteLatch(0x0003, 0x0003);
+                    System.Threading.Thread.Sleep(100);
+                    dev.WriteLatch(0x0003, 0x0001);
+                    System.Threading.Thread.Sleep(100);
+                    dev.WriteLatch(0x0003, 0x0003);
+                    System.Threading.Thread.Sleep(100);
+                    dev.WriteLatch(0x0003, 0x0002);
+                }
+                finally
+                {
+                    CP210x_Close(h);
+                }
             }
         }
 
