@@ -893,7 +893,7 @@ namespace Pulsar
 
         private void UpdateVersion()
         {
-            Update(ref _Version, "VER", "Ver");
+            Update(ref _Version, "VER", "Version");
         }
 
         private void UpdateSerial()
