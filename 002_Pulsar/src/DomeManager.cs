@@ -24,8 +24,9 @@ namespace Pulsar
         }
 
         /// <summary>
-        /// Appends without checking for duplicates, so calling this twice lists each local dome
-        /// twice; unlike AddDomes it raises no DomeAdded event.
+        /// Appends without checking for duplicates; the search skips ports that are already open,
+        /// so a second call adds only domes found since. Unlike AddDomes it raises no DomeAdded
+        /// event.
         /// </summary>
         public static int SearchLocal()
         {
