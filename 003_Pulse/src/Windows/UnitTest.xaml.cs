@@ -60,10 +60,11 @@ namespace Pulse.Windows
             SliderContrast.Value = _Dome.Contrast;
 
             // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread, so
-            // polls every 100 ms happen off the UI thread.
+            // polls every 100 ms happen off the UI thread, until the window closes.
             _Timer = new Timer(100);
             _Timer.Elapsed += _Timer_Elapsed;
             _Timer.Start();
+            Closed += (sender, e) => _Timer.Dispose();
         }
 
         private void _Timer_Elapsed(object sender, ElapsedEventArgs e)
