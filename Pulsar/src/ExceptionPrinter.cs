@@ -26,29 +26,28 @@ namespace Pulsar
         /// <summary>
         /// Example: a metadata token of 100663297 is written as 0x6000001.
         /// </summary>
-        private static String GetILHexLookup(int intILOffsetDec)
+        private static String GetILHexLookup(int metadataToken)
         {
-            return "0x" + intILOffsetDec.ToString("X").ToLower();
+            return "0x" + metadataToken.ToString("X").ToLower();
         }
 
         /// <summary>
         /// Returns the exception's own text when the top frame has file line information, and
         /// otherwise one line per frame with IL offset, method token, name, module and type.
         /// </summary>
-        private static String CreateXmlLog(Exception ex)
+        private static String PrintFrames(Exception ex)
         {
             try
             {
-                var st = new StackTrace(ex, true).GetFrames();
+                var frames = new StackTrace(ex, true).GetFrames();
                 var sb = new StringBuilder();
                 sb.AppendLine(ex.GetType().ToString());
                 sb.AppendLine(ex.Message);
-                if (st == null)
+                if (frames == null)
                     return sb.ToString();
-                var lines = new int[st.Length];
-                for (int i = 0; i < lines.Length; i++)
+                for (int i = 0; i < frames.Length; i++)
                 {
-                    StackFrame sf = st[i];
+                    StackFrame sf = frames[i];
                     // Only the top frame is tested, so line information found on deeper frames
                     // never switches to the short form.
                     if (sf.GetFileLineNumber() != 0 && i == 0)
@@ -68,9 +67,9 @@ namespace Pulsar
                 }
                 return sb.ToString();
             }
-            catch (Exception xr)
+            catch (Exception error)
             {
-                return "Error in creating ILExceptionData: " + xr.ToString();
+                return "Error in creating ILExceptionData: " + error.ToString();
             }
         }
 
@@ -78,7 +77,7 @@ namespace Pulsar
         {
             if (ex == null) return "";
             var sb = new StringBuilder();
-            sb.AppendLine(CreateXmlLog(ex));
+            sb.AppendLine(PrintFrames(ex));
             if (ex.InnerException != null)
             {
                 sb.AppendLine("~------Inner------~");

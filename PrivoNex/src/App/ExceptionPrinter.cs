@@ -33,53 +33,49 @@ namespace PrivoNex.App
         /// <summary>
         /// Converts a metadata token to lowercase hex, e.g. 100663297 becomes "0x6000001".
         /// </summary>
-        static string GetILHexLookup(int intILOffsetDec)
+        static string GetILHexLookup(int metadataToken)
         {
-            string exceptionHexResult = "0x" + intILOffsetDec.ToString("X").ToLower();
-
-            return exceptionHexResult;
+            return "0x" + metadataToken.ToString("X").ToLower();
         }
 
         /// <summary>
         /// Frame list of offset, token, method, module and declaring type; any failure while
         /// building it is returned as text, so printing a crash never throws.
         /// </summary>
-        static string CreateXmlLog(Exception ex)
+        static string PrintFrames(Exception ex)
         {
             try
             {
                 StackTrace currentStackTrace = new StackTrace(ex, true);
-                StackFrame[] eStack_trace_frames = currentStackTrace.GetFrames();
-                StringBuilder xmlExceptionData = new StringBuilder();
-                xmlExceptionData.AppendLine(ex.GetType().ToString());
-                xmlExceptionData.AppendLine(ex.Message);
+                StackFrame[] frames = currentStackTrace.GetFrames();
+                StringBuilder sb = new StringBuilder();
+                sb.AppendLine(ex.GetType().ToString());
+                sb.AppendLine(ex.Message);
 
                 // A trace with no frames yields only the type and message.
-                if (eStack_trace_frames == null)
-                    return xmlExceptionData.ToString();
+                if (frames == null)
+                    return sb.ToString();
 
-                int[] ilExceptionData = new int[eStack_trace_frames.Length];
-
-                for (int cnrData = 0; cnrData < ilExceptionData.Length; cnrData++)
+                for (int i = 0; i < frames.Length; i++)
                 {
-                    StackFrame ex_frames = eStack_trace_frames[cnrData];
+                    StackFrame frame = frames[i];
 
                     // When the top frame has a line number, symbols are present and the
                     // framework's own ToString already gives file and line, so it is returned
                     // instead.
-                    if (ex_frames.GetFileLineNumber() != 0 && cnrData == 0)
+                    if (frame.GetFileLineNumber() != 0 && i == 0)
                     {
                         return ex.ToString();
                     }
 
-                    xmlExceptionData.Append(string.Format("{0}\t, {1}, {2}\t, {3}\t, {4}\t,{5}  \r\n", ex_frames.GetILOffset(), GetILHexLookup(ex_frames.GetMethod().MetadataToken), ex_frames.GetMethod().Name, ex_frames.GetMethod().Module,
-                        ex_frames.GetMethod().ReflectedType.FullName, ex_frames.GetMethod().ToString()));
+                    sb.Append(string.Format("{0}\t, {1}, {2}\t, {3}\t, {4}\t,{5}  \r\n", frame.GetILOffset(), GetILHexLookup(frame.GetMethod().MetadataToken), frame.GetMethod().Name, frame.GetMethod().Module,
+                        frame.GetMethod().ReflectedType.FullName, frame.GetMethod().ToString()));
                 }
-                return xmlExceptionData.ToString();
+                return sb.ToString();
             }
-            catch (Exception error_ae)
+            catch (Exception error)
             {
-                return "Error in creating ILExceptionData: " + error_ae.ToString();
+                return "Error in creating ILExceptionData: " + error.ToString();
             }
         }
 
@@ -94,7 +90,7 @@ namespace PrivoNex.App
 
             StringBuilder sb = new StringBuilder();
 
-            sb.AppendLine(CreateXmlLog(ex));
+            sb.AppendLine(PrintFrames(ex));
 
             if (ex.InnerException != null)
             {
@@ -107,10 +103,10 @@ namespace PrivoNex.App
             // both sections.
             if (ex is AggregateException)
             {
-                foreach (Exception exx in ((AggregateException)ex).InnerExceptions)
+                foreach (Exception inner in ((AggregateException)ex).InnerExceptions)
                 {
                     sb.AppendLine("~------Inners------~");
-                    sb.AppendLine(PrintException(exx));
+                    sb.AppendLine(PrintException(inner));
                     sb.AppendLine("<----------------->");
                 }
             }
