@@ -131,15 +131,15 @@ namespace PrivoNex.App
         {
             string input = File.ReadAllText(path, Encoding.ASCII);
 
-            UnicodeEncoding ByteConverter = new UnicodeEncoding();
+            UnicodeEncoding encoding = new UnicodeEncoding();
             SHA256 sha256 = SHA256.Create();
 
-            byte[] hashA = sha256.ComputeHash(ByteConverter.GetBytes(input));
+            byte[] hash = sha256.ComputeHash(encoding.GetBytes(input));
 
-            StringBuilder sbHashA = new StringBuilder();
-            foreach (byte b in hashA) sbHashA.AppendFormat("{0}", b);
+            StringBuilder digits = new StringBuilder();
+            foreach (byte b in hash) digits.AppendFormat("{0}", b);
 
-            return sbHashA.ToString();
+            return digits.ToString();
         }
 
         /// <summary>
@@ -148,8 +148,8 @@ namespace PrivoNex.App
         /// </summary>
         private static void PreLogError(Exception e)
         {
-            int preImplosion = MessageBox(0, "Program was unable to start logs. Cause will be copied to the clipboard", "Unable to start", 0x00040000);
-            if (preImplosion == 1)
+            int pressed = MessageBox(0, "Program was unable to start logs. Cause will be copied to the clipboard", "Unable to start", 0x00040000);
+            if (pressed == 1)
             {
                 Clipboard.SetText(e.ToString());
             }
