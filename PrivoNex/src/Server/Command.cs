@@ -20,7 +20,7 @@ namespace PrivoNex.Server
 				exception.SubCode = "6";
 				throw exception;
 			}
-			return (card) as C;
+			return card;
 		}
 
 		public const string ACK = "A";
@@ -149,7 +149,7 @@ namespace PrivoNex.Server
 				case 0:
 					C card = GetCard<C>(data)!;
 					T[] value = get(card);
-					return string.Join("~", value);
+					return string.Join(SERPERATOR, value);
 			}
 			return data.InvalidNumArgs();
 		}
@@ -161,7 +161,7 @@ namespace PrivoNex.Server
 				case 0:
 					C card = GetCard<C>(data)!;
 					T[] value = get(card);
-					return string.Join<T>("~", value);
+					return string.Join<T>(SERPERATOR, value);
 				// A nonzero count other than size falls through to "E3".
 				default:
 					if(data.Length == size)

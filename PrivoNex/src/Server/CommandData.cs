@@ -122,10 +122,10 @@ namespace PrivoNex.Server
 		/// </summary>
 		public string GetString(int index, int maxChars, int maxWords)
 		{
-			string arugment = Get<string>(index);
-			arugment = System.Text.RegularExpressions.Regex.Replace(arugment, @"[^\u0000-\u007F]", "");
-			string[] words = arugment.Split((char[])null);
-			if(arugment.Count() > maxChars)
+			string argument = Get<string>(index);
+			argument = System.Text.RegularExpressions.Regex.Replace(argument, @"[^\u0000-\u007F]", "");
+			string[] words = argument.Split((char[])null);
+			if(argument.Count() > maxChars)
 			{
 				ArgumentErrorException exception = new ArgumentErrorException("E4");
 				exception.CodeValue = ActualIndex(index).ToString();
@@ -141,7 +141,7 @@ namespace PrivoNex.Server
 				exception.SubValue = maxWords.ToString();
 				throw exception;
 			}
-			return arugment;
+			return argument;
 		}
 
 		/// <summary>
