@@ -32,7 +32,7 @@ namespace Pulse.Tests
             Assert.Null(backup.Longitude);
             Assert.Equal(new[] { 1.5, -2 }, backup.MountOffset);
             Assert.True(backup.BluetoothBond);
-            Assert.Null(backup.Desctiption);
+            Assert.Null(backup.Description);
             Assert.Equal("00:11:22:33:44:55", backup.BluetoothMAC);
 
             var serializer = new XmlSerializer(typeof(DomeBackup));

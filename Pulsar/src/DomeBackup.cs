@@ -50,7 +50,7 @@ namespace Pulsar
         /// loading this value.
         /// </summary>
         [XmlElement("Desctiption")]
-        public string Desctiption { get; set; }
+        public string Description { get; set; }
          
         [XmlElement("BluetoothMAC")]
         public string BluetoothMAC { get; set; }
@@ -93,21 +93,21 @@ namespace Pulsar
         /// </summary>
         public override void BackupSettings()
         {
-            HomeAngle = SendLineGetNullable<double>("HOME"); ;
-            Longitude = SendLineGetNullable<double>("LONGITUDE"); ;
-            Latitude = SendLineGetNullable<double>("LATITUDE"); ;
-            TelescopeOffset = SendLineGetNullable<double>("TOFFSET"); ;
-            MountOffset = SendLineGetList<double>("MOFFSET"); ;
+            HomeAngle = SendLineGetNullable<double>("HOME");
+            Longitude = SendLineGetNullable<double>("LONGITUDE");
+            Latitude = SendLineGetNullable<double>("LATITUDE");
+            TelescopeOffset = SendLineGetNullable<double>("TOFFSET");
+            MountOffset = SendLineGetList<double>("MOFFSET");
             EncWheelDiameter = SendLineGetNullable<double>("ENCWHEEL");
-            IHomeAngle = SendLineGetNullable<double>("HOME I"); ;
-            ILongitude = SendLineGetNullable<double>("LONGITUDE I");  ;
-            ILatitude = SendLineGetNullable<double>("LATITUDE I"); ;
-            ITelescopeOffset = SendLineGetNullable<double>("TOFFSET I"); ;
+            IHomeAngle = SendLineGetNullable<double>("HOME I");
+            ILongitude = SendLineGetNullable<double>("LONGITUDE I");
+            ILatitude = SendLineGetNullable<double>("LATITUDE I");
+            ITelescopeOffset = SendLineGetNullable<double>("TOFFSET I");
             IMountOffset = SendLineGetList<double>("MOFFSET I");
-            IEncWheelDiameter = SendLineGetNullable<double>("ENCWHEEL I"); ;
+            IEncWheelDiameter = SendLineGetNullable<double>("ENCWHEEL I");
             // The description and MAC come back as free text, so the replies "E" and "E,1" are
             // listed to be rejected instead of being stored as the value.
-            Desctiption = SendLineGetLineNot("DESC", new string[] { "E", "E,1" });
+            Description = SendLineGetLineNot("DESC", new string[] { "E", "E,1" });
             BluetoothMAC = SendLineGetLineNot("BMAC", new string[] { "E", "E,1" });
             EncoderCountsPerRev = SendLineGetNullable<double>("ENCREV");
             EncoderCountsBlade = SendLineGetNullable<double>("ENCBLADE");
@@ -137,10 +137,10 @@ namespace Pulsar
             Restore("TOFFSET I", ITelescopeOffset);
             Restore("MOFFSET I", IMountOffset);
             Restore("ENCWHEEL I", IEncWheelDiameter);
-            Restore("DESC",  Desctiption);
+            Restore("DESC",  Description);
             Restore("BMAC", BluetoothMAC);
             Restore("ENCREV", EncoderCountsPerRev);
-            Restore("ENCBLADE", EncoderCountsBlade); ;
+            Restore("ENCBLADE", EncoderCountsBlade);
             Restore("PARK", ParkAngle);
             Restore("BACKLIGHT",  Brightness);
             Restore("BBOND",  BluetoothBond);
