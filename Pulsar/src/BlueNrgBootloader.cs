@@ -23,7 +23,7 @@ namespace Pulsar
             _Connection = connection;
         }
 
-        public double Progres
+        public double Progress
         {
             get { return _Progress; }
         }
@@ -126,7 +126,7 @@ namespace Pulsar
         public uint GetID()
         {
 
-            uint ver = 0;
+            uint id = 0;
             byte[] buff;
 
             buff = new byte[] { 0x02, 0xFD };
@@ -137,11 +137,11 @@ namespace Pulsar
 
             if (resp[0] == BTLE_ACK && resp[5] == BTLE_ACK)
             {
-                ver |= resp[2];
-                ver |= ((uint)resp[3] << 8);
-                ver |= ((uint)resp[4] << 16);
+                id |= resp[2];
+                id |= ((uint)resp[3] << 8);
+                id |= ((uint)resp[4] << 16);
             }
-            return ver;
+            return id;
         }
         public bool GlobalErase()
         {
@@ -262,7 +262,7 @@ namespace Pulsar
             byte addrSum, dataSum;
             var command = new List<byte>();
             
-            addrSum = CalculateUInt32(address);
+            addrSum = CalculateAddressChecksum(address);
             dataSum = CalculateDataChecksum(data);
 
             var currWriteTimeout = _Connection.WriteTimeout;
@@ -309,7 +309,7 @@ namespace Pulsar
             return retVal;
         }
 
-        private byte CalculateUInt32(uint value) 
+        private byte CalculateAddressChecksum(uint value) 
         {
             // XOR of the four bytes. For 0x12345678: 0x12 ^ 0x34 ^ 0x56 ^ 0x78 = 0x08.
             return (byte)((byte)((byte)((value >> 24) & 0xFF) ^ (byte)((value >> 16) & 0xFF)) ^ (byte)((value >> 8) & 0xFF) ^ (byte)((value >> 0) & 0xFF));
