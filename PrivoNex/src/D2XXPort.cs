@@ -225,9 +225,7 @@ namespace PrivoNex
         {
             if (_Device != null && _Device.IsOpen)
             {
-                UInt32 baud = (UInt32)_BaudRate;
-
-                var status = _Device.SetBaudRate(baud);
+                var status = _Device.SetBaudRate((UInt32)_BaudRate);
                 if (status != FTD2XX_NET.FTDI.FT_STATUS.FT_OK) return false;
                 else return true;
             }

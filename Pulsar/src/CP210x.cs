@@ -159,7 +159,7 @@ namespace Pulsar
         {
             // The configuration block is exactly 678 bytes, in both directions.
             byte[] config = new byte[678];
-            HandleReturn(CP210x_GetConfig(this._Handle, config, (UInt16)678));
+            HandleReturn(CP210x_GetConfig(this._Handle, config, 678));
             return config;
         }
 
@@ -167,7 +167,7 @@ namespace Pulsar
         {
             if (config.Length != 678)
                 throw new ArgumentException("config must be 678 bytes long");
-            HandleReturn(CP210x_SetConfig(this._Handle, config, (UInt16)678));
+            HandleReturn(CP210x_SetConfig(this._Handle, config, 678));
         }
 
         /// <summary>

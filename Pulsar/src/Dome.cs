@@ -479,7 +479,7 @@ namespace Pulsar
             List<Dome> Domes = new List<Dome>();
             // Only ports whose description exactly matches this string are used. Each Dome created
             // does a full settings read and starts its own poll timer.
-            foreach (D2XXPort port in D2XXPort.GetAvailablePorts(desc => desc.Equals("EvtaNex Rotation") ? true : false))
+            foreach (D2XXPort port in D2XXPort.GetAvailablePorts(desc => desc.Equals("EvtaNex Rotation")))
                 Domes.Add(new Dome(port));
             return Domes;
         }

@@ -1,4 +1,3 @@
-using FTD2XX_NET;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -80,7 +79,7 @@ namespace PrivoNex.UI
             {
                 string s=line.Replace("\r","");
                 string ret = null;
-                bool worked = _Connection.SendLineGet(s, ref ret);
+                _Connection.SendLineGet(s, ref ret);
                 PrintEventArgs e = new PrintEventArgs(line, ret);
                 twlSerialLog.AddLine(e.ToString());
             }

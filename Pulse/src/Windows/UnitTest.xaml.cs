@@ -75,7 +75,7 @@ namespace Pulse.Windows
             var newButtonState = _Dome.GetButtonState();
             // Released buttons stay set. Example: state 5 (Left, OK) combined with a new read of 8
             // (Down) gives 13.
-            UInt32 combined = (UInt32)_ButtonState | (UInt32)newButtonState;
+            UInt32 combined = _ButtonState | newButtonState;
             // Because bits are only added, a difference means at least one button was pressed for
             // the first time.
             if (combined != _ButtonState)
