@@ -236,7 +236,7 @@ namespace PrivoNex
         /// </summary>
         public void ClearBuffers()
         {
-            _Port.ClearBufffers();
+            _Port.ClearBuffers();
         }
 
         /// <summary>

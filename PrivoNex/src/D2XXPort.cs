@@ -501,7 +501,7 @@ namespace PrivoNex
         /// </summary>
         public void DiscardBuffers()
         {
-            // Unlike ClearBufffers this does not check _Device for null.
+            // Unlike ClearBuffers this does not check _Device for null.
             _Device.Purge(FTD2XX_NET.FTDI.FT_PURGE.FT_PURGE_RX | FTD2XX_NET.FTDI.FT_PURGE.FT_PURGE_TX);
         }
 
@@ -648,7 +648,7 @@ namespace PrivoNex
         /// <summary>
         /// Clear the port buffers
         /// </summary>
-        public void ClearBufffers()
+        public void ClearBuffers()
         {
             if (_Device == null) return;
             _Device.Purge(FTD2XX_NET.FTDI.FT_PURGE.FT_PURGE_RX | FTD2XX_NET.FTDI.FT_PURGE.FT_PURGE_TX);

@@ -506,7 +506,7 @@ namespace Pulsar
 
         #endregion
 
-        #region Private Mehtods
+        #region Private Methods
 
         private bool Update<T>(ref T field, string line, string notify = null)
             where T : IConvertible
