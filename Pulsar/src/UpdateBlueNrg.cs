@@ -119,10 +119,10 @@ namespace Pulsar
                             {
                                 // Each line gets a second attempt after clearing the buffers, so
                                 // stray bytes from a failed exchange are not read as the reply.
-                                if (!SentCodeLine(port, line))
+                                if (!SendCodeLine(port, line))
                                 {
                                     port.DiscardBuffers();
-                                    if (!SentCodeLine(port, line))
+                                    if (!SendCodeLine(port, line))
                                     {
                                         port.Close();
                                         return false;
@@ -328,7 +328,7 @@ namespace Pulsar
                 return false;
             }
         }
-        private bool SentCodeLine(IUpdatePort port, string line)
+        private bool SendCodeLine(IUpdatePort port, string line)
         {
             // The loader expects ';' in place of the Intel hex ':' record start.
             port.WriteLine(line.Replace(':', ';'));
@@ -348,8 +348,8 @@ namespace Pulsar
             Thread.Sleep(1000);
             port.WriteLine(line.Replace(':', ';'));
 
-            string line2 = port.NotEmptyReadLine();
-            UpdateError error = GetError(line, line2);
+            string reply = port.NotEmptyReadLine();
+            UpdateError error = GetError(line, reply);
             if (error == null)
             {
                 return true;

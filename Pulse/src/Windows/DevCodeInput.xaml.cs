@@ -50,12 +50,12 @@ namespace Pulse.Windows
 
         private void YesButton_Click(object sender, RoutedEventArgs e)
         {
-            uint m = 0;
+            uint code = 0;
             // On a failed parse (empty text, or a value above 4294967295) _Input keeps its
             // previous value, yet DialogResult is still true.
-            if (UInt32.TryParse(tboxInput.Text, out m))
+            if (UInt32.TryParse(tboxInput.Text, out code))
             {
-                _Input = m;
+                _Input = code;
             }
             this.DialogResult = true;
             this.Close();
